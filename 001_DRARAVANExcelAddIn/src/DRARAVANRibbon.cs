@@ -19,6 +19,10 @@ namespace DRARAVANExcelAddIn
         public RibbonLabel labelPluginVer;
         public RibbonGroup groupLoggedIn;
         public RibbonGroup groupPluginVer;
+        public RibbonButton OpenDRARAVANButton;
+        public RibbonButton SaveButton;
+        public RibbonButton LoginButton;
+        public RibbonButton LogoutButton;
 
         public DRARAVANRibbon()
             : base(Globals.Factory.GetRibbonFactory())

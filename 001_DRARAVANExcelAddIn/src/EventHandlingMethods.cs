@@ -1,4 +1,3 @@
-using DRARAVANExcelAddIn.Ribbon;
 using Microsoft.Office.Interop.Excel;
 using System;
 using System.IO;

@@ -292,7 +292,7 @@ namespace DallaRia
         /// <summary>
         /// Tells shared code that the host is Word.
         /// </summary>
-        public OfficeType HostType => OfficeType.MSWord;
+        public OfficeType HostType => OfficeType.Word;
 
         /// <summary>
         /// The explicit interface members expose the designer fields to shared code through

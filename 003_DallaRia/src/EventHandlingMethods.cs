@@ -29,7 +29,7 @@ namespace DallaRia
             }
         }
 
-        private static void Application_DocumentBeforeSave(Document doc, ref bool SaveAsUI, ref bool Cancel)
+        public static void Application_DocumentBeforeSave(Document doc, ref bool SaveAsUI, ref bool Cancel)
         {
             // One-shot: skips exactly one save, then resets.
             if (supressBeforeSave)

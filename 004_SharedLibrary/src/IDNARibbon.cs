@@ -3,9 +3,6 @@ using Microsoft.Office.Tools.Ribbon;
 using Microsoft.Office.Interop.Word;
 using Application = Microsoft.Office.Interop.Word.Application;
 using Document = Microsoft.Office.Interop.Word.Document;
-using _Document = Microsoft.Office.Interop.Word._Document;
-using _Application = Microsoft.Office.Interop.Word._Application;
-using Options = Microsoft.Office.Interop.Word.Options;
 using System.Windows.Forms;
 
 namespace SharedLibrary

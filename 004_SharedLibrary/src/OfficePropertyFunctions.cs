@@ -21,7 +21,7 @@ namespace SharedLibrary
             foreach (DocumentProperty item in officeProp)
             {
                 ret.Add(item.Name, item.Value as string);
-                Marshal.ReleaseComObject(item);
+                if (Marshal.IsComObject(item)) Marshal.ReleaseComObject(item);
             }
 
             if (ret.Count == 0)
@@ -40,10 +40,10 @@ namespace SharedLibrary
                 if (items.Name == name)
                 {
                     items.Value = value;
-                    Marshal.ReleaseComObject(items);
+                    if (Marshal.IsComObject(items)) Marshal.ReleaseComObject(items);
                     return;
                 }
-                Marshal.ReleaseComObject(items);
+                if (Marshal.IsComObject(items)) Marshal.ReleaseComObject(items);
             }
 
             // No existing property matched, so it is added as a string property not linked to

@@ -1,7 +1,6 @@
 using log4net;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Excel;
-using Microsoft.Office.Interop.Outlook;
 using Microsoft.Office.Interop.PowerPoint;
 using Microsoft.Office.Interop.Word;
 using System;
@@ -180,10 +179,9 @@ namespace SharedLibrary
             string downloadList = "command/m.sys/getAttachments/" + caseId + "?page=1&start=0&limit=25";
 
             // Only the first 25 attachments of page one are examined.
-            DRARAVANListResponse draravanResponse = WSFunctions.CallHttp(downloadList);
-            // A data payload on this call is treated as failure. Otherwise the list is read from
-            // the raw response body.
-            if (draravanResponse?.data != null)
+            DRARAVANResponse draravanResponse = WSFunctions.CallHttp(downloadList);
+            // A failed call stops here. Otherwise the list is read from the raw response body.
+            if (draravanResponse == null || !draravanResponse.success)
             {
                 ribbon.labelDateTime.Label = Resources.Resource.err01004msg;
                 return false;

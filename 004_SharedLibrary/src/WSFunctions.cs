@@ -116,11 +116,11 @@ namespace SharedLibrary
                             {
                                 // 2FA_REQUIRED and ERR.01004 go back to the caller without a
                                 // dialog. This happens only when showErr is true.
-                                if (draravanResponse.data.errorId.Equals("2FA_REQUIRED"))
+                                if (draravanResponse.data.errorId == "2FA_REQUIRED")
                                 {
                                     return draravanResponse;
                                 }
-                                if (draravanResponse.data.errorId.Equals("ERR.01004"))
+                                if (draravanResponse.data.errorId == "ERR.01004")
                                 {
                                     return draravanResponse;
                                 }
@@ -472,7 +472,7 @@ namespace SharedLibrary
                 // dialog title.
                 string errorId = response.data.errorId;
                 string message = response.data.message;
-                string timestamp = WSFunctions.ParseDateTime(response.data.time);
+                string timestamp = WSFunctions.ParseDateTime((string)response.data.time);
                 MessageBox.Show("Error: " + errorId + "\n" + message, timestamp);
         }
 

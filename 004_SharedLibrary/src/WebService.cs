@@ -166,11 +166,11 @@ namespace SharedLibrary
             ulBuilder.Append(DocInfo.attRevision);
             DRARAVANResponse jd = WSFunctions.CallHttp(ulBuilder.ToString(), true);
             // ERR.01004 is checked first because CallHttp returns it without a dialog.
-            if (string.Equals(jd?.data?.errorId, "ERR.01004", StringComparison.Ordinal))
+            if (jd?.data?.errorId == "ERR.01004")
             {
                 return jd.data.errorId;
             }
-            if(!jd.success)
+            if(jd == null || !jd.success)
             {
                 return Resource.deletedFromDRARAVAN;
             }
