@@ -174,7 +174,7 @@ namespace SharedLibrary
             {
                 return Resource.deletedFromDRARAVAN;
             }
-            if (!string.IsNullOrEmpty(jd.data.modified))
+            if (!string.IsNullOrEmpty((string)jd.data.modified))
             {
                 return jd.data.modified;
             }
