@@ -15,9 +15,18 @@ namespace SharedLibrary
         /// <summary>
         /// Yes answers DialogResult.Yes, No answers DialogResult.No.
         /// </summary>
-        public SaveForm()
+        public SaveForm() : this(Resource.saveFormMessage, Resource.formTitle)
+        {
+        }
+
+        /// <summary>
+        /// The same question with another message and title.
+        /// </summary>
+        protected SaveForm(string message, string title)
         {
             InitializeComponent();
+            labelMessage.Text = message;
+            Text = title;
         }
 
         private void InitializeComponent()
@@ -31,13 +40,12 @@ namespace SharedLibrary
             // 
             this.labelMessage.Location = new System.Drawing.Point(12, 12);
             this.labelMessage.Name = "labelMessage";
-            this.labelMessage.Size = new System.Drawing.Size(336, 40);
-            this.labelMessage.Text = Resource.saveFormMessage;
+            this.labelMessage.Size = new System.Drawing.Size(336, 60);
             // 
             // buttonYes
             // 
             this.buttonYes.DialogResult = DialogResult.Yes;
-            this.buttonYes.Location = new System.Drawing.Point(192, 60);
+            this.buttonYes.Location = new System.Drawing.Point(192, 80);
             this.buttonYes.Name = "buttonYes";
             this.buttonYes.Size = new System.Drawing.Size(75, 25);
             this.buttonYes.TabIndex = 0;
@@ -46,7 +54,7 @@ namespace SharedLibrary
             // buttonNo
             // 
             this.buttonNo.DialogResult = DialogResult.No;
-            this.buttonNo.Location = new System.Drawing.Point(273, 60);
+            this.buttonNo.Location = new System.Drawing.Point(273, 80);
             this.buttonNo.Name = "buttonNo";
             this.buttonNo.Size = new System.Drawing.Size(75, 25);
             this.buttonNo.TabIndex = 1;
@@ -56,7 +64,7 @@ namespace SharedLibrary
             // 
             this.AcceptButton = this.buttonYes;
             this.CancelButton = this.buttonNo;
-            this.ClientSize = new System.Drawing.Size(360, 97);
+            this.ClientSize = new System.Drawing.Size(360, 117);
             this.Controls.Add(this.labelMessage);
             this.Controls.Add(this.buttonYes);
             this.Controls.Add(this.buttonNo);
@@ -64,7 +72,6 @@ namespace SharedLibrary
             this.MaximizeBox = false;
             this.MinimizeBox = false;
             this.Name = "SaveForm";
-            this.Text = Resource.formTitle;
             this.ResumeLayout(false);
         }
     }

@@ -135,6 +135,38 @@ namespace Microsoft.Office.Core
     }
 
     /// <summary>
+    /// Not an Office type: what Word's Document and Excel's Workbook share here: their save and close
+    /// raise their application's events.
+    /// </summary>
+    public abstract class EditedFile : OfficeFile
+    {
+        protected EditedFile(string fileName) : base(fileName) { }
+
+        /// <summary>
+        /// False once the file has changes not yet written to it.
+        /// </summary>
+        public bool Saved { get; set; } = true;
+
+        public void Save()
+        {
+            if (CancelSave())
+            {
+                return;
+            }
+            SaveCopyAs(FullName);
+            Saved = true;
+        }
+
+        /// <summary>
+        /// Closing never saves here: the add-ins only close without saving.
+        /// </summary>
+        public void Close(object SaveChanges = null, object OriginalFormat = null, object RouteDocument = null) => Remove();
+
+        protected abstract bool CancelSave();
+        protected abstract void Remove();
+    }
+
+    /// <summary>
     /// Not an Office type: the open documents of one application (Documents, Workbooks,
     /// Presentations); the last one opened is the active one.
     /// </summary>

@@ -57,7 +57,7 @@ namespace Microsoft.Office.Interop.Excel
 
     public class Range { }
 
-    public class Workbook : OfficeFile
+    public class Workbook : EditedFile
     {
         internal Workbook(Application application, string fileName) : base(fileName)
         {
@@ -66,25 +66,8 @@ namespace Microsoft.Office.Interop.Excel
 
         public Application Application { get; }
 
-        /// <summary>
-        /// False once the workbook has changes not yet written to its file.
-        /// </summary>
-        public bool Saved { get; set; } = true;
+        protected override bool CancelSave() => Application.OnBeforeSave(this);
 
-        public void Save()
-        {
-            if (Application.OnBeforeSave(this))
-            {
-                return;
-            }
-            SaveCopyAs(FullName);
-            Saved = true;
-        }
-
-        public void Close(object SaveChanges = null, object Filename = null, object RouteWorkbook = null)
-        {
-            // Closing never saves here: the add-ins only close without saving.
-            Application.Workbooks.Close(this, () => Application.OnBeforeClose(this));
-        }
+        protected override void Remove() => Application.Workbooks.Close(this, () => Application.OnBeforeClose(this));
     }
 }

@@ -49,7 +49,7 @@ namespace Microsoft.Office.Interop.Word
         }
     }
 
-    public class Document : OfficeFile, IPersistFile
+    public class Document : EditedFile, IPersistFile
     {
         internal Document(Application application, string fileName) : base(fileName)
         {
@@ -58,26 +58,9 @@ namespace Microsoft.Office.Interop.Word
 
         public Application Application { get; }
 
-        /// <summary>
-        /// False once the document has changes not yet written to its file.
-        /// </summary>
-        public bool Saved { get; set; } = true;
+        protected override bool CancelSave() => Application.OnBeforeSave(this);
 
-        public void Save()
-        {
-            if (Application.OnBeforeSave(this))
-            {
-                return;
-            }
-            SaveCopyAs(FullName);
-            Saved = true;
-        }
-
-        public void Close(object SaveChanges = null, object OriginalFormat = null, object RouteDocument = null)
-        {
-            // Closing never saves here: the add-ins only close without saving.
-            Application.Documents.Close(this, () => Application.OnBeforeClose(this));
-        }
+        protected override void Remove() => Application.Documents.Close(this, () => Application.OnBeforeClose(this));
 
         void IPersistFile.Save(string pszFileName, bool fRemember) => SaveCopyAs(pszFileName);
         void IPersistFile.GetClassID(out Guid pClassID) => pClassID = Guid.Empty;
