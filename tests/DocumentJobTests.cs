@@ -170,9 +170,8 @@ namespace DRARAVAN.Tests
         [Fact]
         public void ExcelSkipsItsOwnSaveOnOpenAndALocalSaveRecordsTheFlag()
         {
-            string file = Download("2", "budget.xlsx");
-            // As when Excel starts: the add-in's first save is the one it makes on open.
-            typeof(DRARAVANExcelAddIn.ThisAddIn).Assembly.GetType("DRARAVANExcelAddIn.EventHandlingMethods").GetField("supressBeforeSave").SetValue(null, true);
+            string file = Download("2", "budget.xlsx"), second = Path.Combine(Dir, "second.xlsx");
+            File.Copy(file, second);
             var excel = StartExcel(out IDNARibbon ribbon);
 
             var book = excel.Workbooks.Open(file);
@@ -181,6 +180,28 @@ namespace DRARAVAN.Tests
             book.Saved = false;
             book.Save();
             Assert.Equal("False", Property(file, "draravanIsSaved"));
+
+            excel.Workbooks.Open(second);
+            Assert.Equal("True", Property(second, "draravanIsSaved"));
+        }
+
+        [Fact]
+        public void ExcelStillAsksForAnotherBookAfterOneWasUploadedOnClose()
+        {
+            string file = Download("2", "budget.xlsx"), second = Path.Combine(Dir, "second.xlsx");
+            File.Copy(file, second);
+            var excel = StartExcel(out IDNARibbon ribbon);
+            var book = excel.Workbooks.Open(file);
+            var other = excel.Workbooks.Open(second);
+            book.Saved = other.Saved = false;
+            Answer(Press(DialogResult.Yes), Press(DialogResult.No));
+
+            book.Close();
+            other.Close();
+
+            Assert.Equal(new[] { nameof(SaveForm), nameof(SaveForm) }, Seen.Select(s => s.Split(':')[0]));
+            Assert.Equal(0, excel.Workbooks.Count);
+            Assert.Equal(2, Revisions(1));
         }
 
         [Fact]

@@ -33,8 +33,9 @@ using log4net;
                 // if this is not done, the "draravanIsSaved" document property gets rolled back to false
                 // after a short delay for some reason.
                 book.Saved = false;
-                // Save raises WorkbookBeforeSave, which supressBeforeSave starts out set to skip,
-                // so the flags just created are written as they stand.
+                // Save raises WorkbookBeforeSave, which supressBeforeSave is set to skip, so the
+                // flags just created are written as they stand.
+                supressBeforeSave = true;
                 book.Save();
             }
         }
@@ -45,7 +46,7 @@ using log4net;
             {
                 return;
             }
-            // Only the first BeforeSave is skipped; the flag is then cleared for every later save.
+            // Only the save made on open is skipped; the flag is then cleared for every later save.
             if (supressBeforeSave)
             {
                 supressBeforeSave = false;
@@ -71,35 +72,37 @@ using log4net;
             bool isSaved = CustomPropertyUtil.GetBoolean(book.CustomDocumentProperties, "draravanIsSaved") && book.Saved;
             if (!isSaved && CustomPropertyUtil.GetBoolean(book.CustomDocumentProperties, "draravanCurVer"))
             {
-                SaveForm SForm = new SaveForm();
-                SForm.StartPosition = FormStartPosition.CenterParent;
-
-                if (SForm.ShowDialog() == DialogResult.Yes)
+                using (SaveForm SForm = new SaveForm())
                 {
-                    // Stops Excel's close so the add-in closes the book itself after uploading; if
-                    // the upload fails, the book stays open.
-                    cancel = true;
+                    SForm.StartPosition = FormStartPosition.CenterParent;
 
-                    String filename = Path.Combine(Path.GetTempPath(), book.Name);
-                    book.SaveCopyAs(filename);
-                    if (WSFunctions.UpdateDocument(Globals.Ribbons.DRARAVANRibbon, book.CustomDocumentProperties, filename, book))
+                    if (SForm.ShowDialog() == DialogResult.Yes)
                     {
-                        // Counted before Close, which removes this book from Workbooks.
-                        bool sIsLast = Globals.ThisAddIn.Application.Workbooks.Count == 1;
-                        CustomPropertyUtil.SetBoolean(book.CustomDocumentProperties, "draravanIsSaved", true);
-                        DocInfo.saveDocumentProperties(book.CustomDocumentProperties);
-                        book.Saved = false;
-                        // The Close below raises BeforeClose again, and this flag makes it return
-                        // at once.
-                        closing = true;
-                        book.Close(false);
-                        if (sIsLast)
+                        // Stops Excel's close so the add-in closes the book itself after uploading; if
+                        // the upload fails, the book stays open.
+                        cancel = true;
+
+                        String filename = Path.Combine(Path.GetTempPath(), book.Name);
+                        book.SaveCopyAs(filename);
+                        if (WSFunctions.UpdateDocument(Globals.Ribbons.DRARAVANRibbon, book.CustomDocumentProperties, filename, book))
                         {
-                            Globals.ThisAddIn.Application.Quit();
+                            // Counted before Close, which removes this book from Workbooks.
+                            bool sIsLast = Globals.ThisAddIn.Application.Workbooks.Count == 1;
+                            CustomPropertyUtil.SetBoolean(book.CustomDocumentProperties, "draravanIsSaved", true);
+                            DocInfo.saveDocumentProperties(book.CustomDocumentProperties);
+                            book.Saved = false;
+                            // The Close below raises BeforeClose again, and this flag makes it return
+                            // at once.
+                            closing = true;
+                            book.Close(false);
+                            closing = false;
+                            if (sIsLast)
+                            {
+                                Globals.ThisAddIn.Application.Quit();
+                            }
                         }
                     }
                 }
-                SForm.Dispose();
             }
         }
     }

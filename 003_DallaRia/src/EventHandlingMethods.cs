@@ -60,30 +60,31 @@ namespace DallaRia
             // changes, or when this is not the current version.
             if (!((Saved && doc.Saved) || !CustomPropertyUtil.GetBoolean(doc.CustomDocumentProperties, "draravanCurVer")))
             {
-                SaveForm saveFurm = new SaveForm();
-                saveFurm.StartPosition = FormStartPosition.CenterParent;
-                if (saveFurm.ShowDialog() == DialogResult.Yes)
+                using (SaveForm saveFurm = new SaveForm())
                 {
-                    // Stops Word's own close. The document is closed below only after a successful
-                    // upload, so on failure it stays open.
-                    cancel = true; //Cancel is used to stop the close
-                    string tmpName = Path.GetTempPath() + doc.Name;
-                    //Save locally first
-                    ((IPersistFile)doc).Save(tmpName, false);
-                    if (WSFunctions.UpdateDocument(Globals.Ribbons.DRARAVANRibbon, doc.CustomDocumentProperties, tmpName, doc))
+                    saveFurm.StartPosition = FormStartPosition.CenterParent;
+                    if (saveFurm.ShowDialog() == DialogResult.Yes)
                     {
-                        // Taken before Close, because the count drops afterwards. One means this
-                        // is the last document, so the application quits too.
-                        bool addInOpen = Globals.ThisAddIn.Application.Documents.Count == 1;
-                        CustomPropertyUtil.SetBoolean(doc.CustomDocumentProperties, "draravanIsSaved", true);
-                        DocInfo.saveDocumentProperties(doc.CustomDocumentProperties);
-                        doc.Saved = false;
-                        doc.Close(WdSaveOptions.wdDoNotSaveChanges, Type.Missing, Type.Missing);
-                        if (addInOpen)
-                            Globals.ThisAddIn.Application.Quit(Type.Missing, Type.Missing, Type.Missing);
+                        // Stops Word's own close. The document is closed below only after a successful
+                        // upload, so on failure it stays open.
+                        cancel = true; //Cancel is used to stop the close
+                        string tmpName = Path.GetTempPath() + doc.Name;
+                        //Save locally first
+                        ((IPersistFile)doc).Save(tmpName, false);
+                        if (WSFunctions.UpdateDocument(Globals.Ribbons.DRARAVANRibbon, doc.CustomDocumentProperties, tmpName, doc))
+                        {
+                            // Taken before Close, because the count drops afterwards. One means this
+                            // is the last document, so the application quits too.
+                            bool addInOpen = Globals.ThisAddIn.Application.Documents.Count == 1;
+                            CustomPropertyUtil.SetBoolean(doc.CustomDocumentProperties, "draravanIsSaved", true);
+                            DocInfo.saveDocumentProperties(doc.CustomDocumentProperties);
+                            doc.Saved = false;
+                            doc.Close(WdSaveOptions.wdDoNotSaveChanges, Type.Missing, Type.Missing);
+                            if (addInOpen)
+                                Globals.ThisAddIn.Application.Quit(Type.Missing, Type.Missing, Type.Missing);
+                        }
                     }
                 }
-                saveFurm.Dispose();
             }
         }
     }
