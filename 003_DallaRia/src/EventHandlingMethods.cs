@@ -78,7 +78,7 @@ namespace DallaRia
                             bool addInOpen = Globals.ThisAddIn.Application.Documents.Count == 1;
                             CustomPropertyUtil.SetBoolean(doc.CustomDocumentProperties, "draravanIsSaved", true);
                             DocInfo.saveDocumentProperties(doc.CustomDocumentProperties);
-                            doc.Saved = false;
+                            doc.Saved = true;
                             doc.Close(WdSaveOptions.wdDoNotSaveChanges, Type.Missing, Type.Missing);
                             if (addInOpen)
                                 Globals.ThisAddIn.Application.Quit(Type.Missing, Type.Missing, Type.Missing);

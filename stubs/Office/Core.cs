@@ -113,7 +113,6 @@ namespace Microsoft.Office.Core
     public abstract class OfficeFile
     {
         readonly byte[] content;
-        internal bool inBeforeClose;
 
         protected OfficeFile(string fileName)
         {
@@ -195,21 +194,12 @@ namespace Microsoft.Office.Core
         internal T Active => files.LastOrDefault();
 
         /// <summary>
-        /// Raises the application's before-close event (not again while it runs for this file) and
-        /// removes the file unless a handler cancels.
+        /// Raises the application's before-close event, also when a handler closes the file itself,
+        /// and removes the file unless a handler cancels.
         /// </summary>
         internal void Close(T file, Func<bool> beforeClose)
         {
-            if (file.inBeforeClose)
-            {
-                files.Remove(file);
-                return;
-            }
-            file.inBeforeClose = true;
-            bool cancel;
-            try { cancel = beforeClose(); }
-            finally { file.inBeforeClose = false; }
-            if (!cancel)
+            if (!beforeClose())
             {
                 files.Remove(file);
             }
