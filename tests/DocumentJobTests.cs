@@ -119,6 +119,23 @@ namespace DRARAVAN.Tests
         }
 
         [Fact]
+        public void AFailedDownloadOfTheNewerRevisionIsNotReportedAsDone()
+        {
+            string file = Download("1", "report.docx");
+            File.Copy(file, Path.Combine(Dir, "copy.docx"));
+            WebService.sendHttpRequest(Server.Url + "command/m.sys/upload/1", new System.Collections.Specialized.NameValueCollection { { "rev", "1" } },
+                new System.Collections.Specialized.NameValueCollection { { "file", Path.Combine(Dir, "copy.docx") } });
+            File.Delete(Path.Combine(Dir, "data", "files", "1_2.docx"));
+            var word = StartWord(out IDNARibbon ribbon);
+            Answer(Press(DialogResult.Yes), Press(DialogResult.OK));
+
+            word.Documents.Open(file);
+
+            Assert.Equal(new[] { nameof(NotCurrentVersionForm), "MessageBoxForm: Error" }, Seen.Select(s => s.StartsWith("Mess") ? s : s.Split(':')[0]));
+            Assert.Equal("1", Property(file, "draravanAttRev"));
+        }
+
+        [Fact]
         public void AReplacedAttachmentIsFoundInItsCaseAndDownloaded()
         {
             string file = Download("1", "report.docx");

@@ -164,8 +164,10 @@ namespace SharedLibrary
         /// </summary>
         static public bool ShowNotCurrentVersionForm()
         {
-            NotCurrentVersionForm notCurrentVersionForm = new NotCurrentVersionForm { StartPosition = FormStartPosition.CenterParent };
-            if (notCurrentVersionForm.ShowDialog() == DialogResult.Yes) return true;
+            using (NotCurrentVersionForm notCurrentVersionForm = new NotCurrentVersionForm { StartPosition = FormStartPosition.CenterParent })
+            {
+                if (notCurrentVersionForm.ShowDialog() == DialogResult.Yes) return true;
+            }
             return false;
         }
 

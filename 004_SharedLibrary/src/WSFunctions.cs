@@ -112,7 +112,7 @@ namespace SharedLibrary
                         }
                         else
                         {
-                            if (draravanResponse != null)
+                            if (draravanResponse?.data != null)
                             {
                                 // 2FA_REQUIRED and ERR.01004 go back to the caller without a
                                 // dialog. This happens only when showErr is true.
@@ -342,12 +342,13 @@ namespace SharedLibrary
         /// </summary>
         public static bool DownloadAndReplaceDocument(IDNARibbon ribbon, DocumentProperties props, object officeApp, string downloadUrl, string fileName)
         {
-            WaitForm wf = new WaitForm(Resource.waitReplaceFormMessage);
             // Add JSESSIONID validation before download
             if (!ValidateJsession(ribbon, props, officeApp))
             {
                 return false;
             }
+            WaitForm wf = new WaitForm(Resource.waitReplaceFormMessage);
+            bool replaced = false;
             try
             {
                 // For DocID "42" and fileName "report.docx", this gives %TEMP%\42_latest.docx,
@@ -393,6 +394,7 @@ namespace SharedLibrary
 
                     System.IO.File.Copy(latestPath, docPath, true);
                     app.Documents.Open(docPath);
+                    replaced = true;
                     return true;
                 }
 
@@ -408,6 +410,7 @@ namespace SharedLibrary
 
                     System.IO.File.Copy(latestPath, docPath, true);
                     app.Workbooks.Open(docPath);
+                    replaced = true;
                     return true;
                 }
 
@@ -425,7 +428,10 @@ namespace SharedLibrary
                 System.Threading.Thread.Sleep(500);
                 wf.Hide();
                 wf.Dispose();
-                MessageBox.Show(Resource.messageLatestDownload, Resource.messageSuccess);
+                if (replaced)
+                {
+                    MessageBox.Show(Resource.messageLatestDownload, Resource.messageSuccess);
+                }
             }
         }
 

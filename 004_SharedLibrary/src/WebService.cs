@@ -107,11 +107,11 @@ namespace SharedLibrary
         {
             DRARAVANResponse draravanResponse = GetSessionInfo();
             // With no valid session but a stored TUID, a silent re-login is tried, and its result
-            // is returned without checking success.
+            // is checked for success like the session's.
             if (draravanResponse == null && !String.IsNullOrEmpty(DocInfo.draravanTuid))
             {
                 // trying to re-login with TUID
-                return WSFunctions.Login(DocInfo.username, null);
+                draravanResponse = WSFunctions.Login(DocInfo.username, null);
             }
             if ((draravanResponse == null) || (!draravanResponse.success))
             {
