@@ -10,12 +10,13 @@ namespace Microsoft.Office.Interop.PowerPoint
     #region _Presentation
     /// <summary>
     /// Partial local copy of the PowerPoint presentation interface; the GUID and each DispId must
-    /// match the real type, because calls are dispatched by these numbers, not by member order or
-    /// name.
+    /// match the real type, because calls go through IDispatch and are dispatched by these numbers,
+    /// not by member order or name.
     /// </summary>
     [ComImport]
     [TypeIdentifier()]
     [Guid("9149349D-5A91-11CF-8700-00AA0060263B")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface _Presentation
     {
         #region _Presentation Members
