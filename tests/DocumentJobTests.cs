@@ -45,6 +45,16 @@ namespace DRARAVAN.Tests
             SaveDatabase(db);
         }
 
+        /// <summary>
+        /// Uploads a copy of the downloaded report as revision 2 of attachment 1.
+        /// </summary>
+        void UploadNewerRevision(string file)
+        {
+            File.Copy(file, Path.Combine(Dir, "copy.docx"));
+            WebService.sendHttpRequest(Server.Url + "command/m.sys/upload/1", new System.Collections.Specialized.NameValueCollection { { "rev", "1" } },
+                new System.Collections.Specialized.NameValueCollection { { "file", Path.Combine(Dir, "copy.docx") } });
+        }
+
         [Fact]
         public void LogoutKeepsOnlyTheUserNameAndLoginAsksForTheOneTimeCode()
         {
@@ -100,9 +110,7 @@ namespace DRARAVAN.Tests
         public void ANewerRevisionOnTheServerIsDownloadedInPlaceOfTheOpenFile()
         {
             string file = Download("1", "report.docx");
-            File.Copy(file, Path.Combine(Dir, "copy.docx"));
-            WebService.sendHttpRequest(Server.Url + "command/m.sys/upload/1", new System.Collections.Specialized.NameValueCollection { { "rev", "1" } },
-                new System.Collections.Specialized.NameValueCollection { { "file", Path.Combine(Dir, "copy.docx") } });
+            UploadNewerRevision(file);
             var word = StartWord(out IDNARibbon ribbon);
             string modifiedBy = null;
             bool saveEnabled = true;
@@ -122,16 +130,14 @@ namespace DRARAVAN.Tests
         public void AFailedDownloadOfTheNewerRevisionIsNotReportedAsDone()
         {
             string file = Download("1", "report.docx");
-            File.Copy(file, Path.Combine(Dir, "copy.docx"));
-            WebService.sendHttpRequest(Server.Url + "command/m.sys/upload/1", new System.Collections.Specialized.NameValueCollection { { "rev", "1" } },
-                new System.Collections.Specialized.NameValueCollection { { "file", Path.Combine(Dir, "copy.docx") } });
+            UploadNewerRevision(file);
             File.Delete(Path.Combine(Dir, "data", "files", "1_2.docx"));
             var word = StartWord(out IDNARibbon ribbon);
             Answer(Press(DialogResult.Yes), Press(DialogResult.OK));
 
             word.Documents.Open(file);
 
-            Assert.Equal(new[] { nameof(NotCurrentVersionForm), "MessageBoxForm: Error" }, Seen.Select(s => s.StartsWith("Mess") ? s : s.Split(':')[0]));
+            Assert.Equal(new[] { nameof(NotCurrentVersionForm) + ": " + Resource.warningReplaceTitle, "MessageBoxForm: Error" }, Seen);
             Assert.Equal("1", Property(file, "draravanAttRev"));
         }
 
