@@ -12,7 +12,7 @@ using log4net;
     {
         static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
-        public static bool supressBeforeSave = true;
+        public static bool suppressBeforeSave = true;
         static bool closing = false;
 
         public static void Application_WorkbookOpen(Workbook book)
@@ -33,9 +33,9 @@ using log4net;
                 // if this is not done, the "draravanIsSaved" document property gets rolled back to false
                 // after a short delay for some reason.
                 book.Saved = false;
-                // Save raises WorkbookBeforeSave, which supressBeforeSave is set to skip, so the
+                // Save raises WorkbookBeforeSave, which suppressBeforeSave is set to skip, so the
                 // flags just created are written as they stand.
-                supressBeforeSave = true;
+                suppressBeforeSave = true;
                 book.Save();
             }
         }
@@ -47,9 +47,9 @@ using log4net;
                 return;
             }
             // Only the save made on open is skipped; the flag is then cleared for every later save.
-            if (supressBeforeSave)
+            if (suppressBeforeSave)
             {
-                supressBeforeSave = false;
+                suppressBeforeSave = false;
                 return;
             }
             // Stores the value DocInfo.draravanIsSaved held before this save, then resets it, so each
@@ -72,11 +72,11 @@ using log4net;
             bool isSaved = CustomPropertyUtil.GetBoolean(book.CustomDocumentProperties, "draravanIsSaved") && book.Saved;
             if (!isSaved && CustomPropertyUtil.GetBoolean(book.CustomDocumentProperties, "draravanCurVer"))
             {
-                using (SaveForm SForm = new SaveForm())
+                using (SaveForm saveForm = new SaveForm())
                 {
-                    SForm.StartPosition = FormStartPosition.CenterParent;
+                    saveForm.StartPosition = FormStartPosition.CenterParent;
 
-                    if (SForm.ShowDialog() == DialogResult.Yes)
+                    if (saveForm.ShowDialog() == DialogResult.Yes)
                     {
                         // Stops Excel's close so the add-in closes the book itself after uploading; if
                         // the upload fails, the book stays open.
@@ -87,7 +87,7 @@ using log4net;
                         if (WSFunctions.UpdateDocument(Globals.Ribbons.DRARAVANRibbon, book.CustomDocumentProperties, filename, book))
                         {
                             // Counted before Close, which removes this book from Workbooks.
-                            bool sIsLast = Globals.ThisAddIn.Application.Workbooks.Count == 1;
+                            bool isLast = Globals.ThisAddIn.Application.Workbooks.Count == 1;
                             CustomPropertyUtil.SetBoolean(book.CustomDocumentProperties, "draravanIsSaved", true);
                             DocInfo.saveDocumentProperties(book.CustomDocumentProperties);
                             book.Saved = false;
@@ -96,7 +96,7 @@ using log4net;
                             closing = true;
                             book.Close(false);
                             closing = false;
-                            if (sIsLast)
+                            if (isLast)
                             {
                                 Globals.ThisAddIn.Application.Quit();
                             }

@@ -13,7 +13,7 @@ namespace DallaRia
     class EventHandlingMethods
     {
         private static readonly HashSet<string> DraravanSaveInProgress = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-        public static bool supressBeforeSave = false;
+        public static bool suppressBeforeSave = false;
         public static void Application_DocumentOpen(Document doc)
         {
             DocInfo.LoadDocumentInfo(doc.CustomDocumentProperties);
@@ -32,9 +32,9 @@ namespace DallaRia
         public static void Application_DocumentBeforeSave(Document doc, ref bool SaveAsUI, ref bool Cancel)
         {
             // One-shot: skips exactly one save, then resets.
-            if (supressBeforeSave)
+            if (suppressBeforeSave)
             {
-                supressBeforeSave = false;
+                suppressBeforeSave = false;
                 return;
             }
             CustomPropertyUtil.SetBoolean(doc.CustomDocumentProperties, "draravanIsSaved", DocInfo.draravanIsSaved);
@@ -60,10 +60,10 @@ namespace DallaRia
             // changes, or when this is not the current version.
             if (!((Saved && doc.Saved) || !CustomPropertyUtil.GetBoolean(doc.CustomDocumentProperties, "draravanCurVer")))
             {
-                using (SaveForm saveFurm = new SaveForm())
+                using (SaveForm saveForm = new SaveForm())
                 {
-                    saveFurm.StartPosition = FormStartPosition.CenterParent;
-                    if (saveFurm.ShowDialog() == DialogResult.Yes)
+                    saveForm.StartPosition = FormStartPosition.CenterParent;
+                    if (saveForm.ShowDialog() == DialogResult.Yes)
                     {
                         // Stops Word's own close. The document is closed below only after a successful
                         // upload, so on failure it stays open.
@@ -75,12 +75,12 @@ namespace DallaRia
                         {
                             // Taken before Close, because the count drops afterwards. One means this
                             // is the last document, so the application quits too.
-                            bool addInOpen = Globals.ThisAddIn.Application.Documents.Count == 1;
+                            bool isLast = Globals.ThisAddIn.Application.Documents.Count == 1;
                             CustomPropertyUtil.SetBoolean(doc.CustomDocumentProperties, "draravanIsSaved", true);
                             DocInfo.saveDocumentProperties(doc.CustomDocumentProperties);
                             doc.Saved = true;
                             doc.Close(WdSaveOptions.wdDoNotSaveChanges, Type.Missing, Type.Missing);
-                            if (addInOpen)
+                            if (isLast)
                                 Globals.ThisAddIn.Application.Quit(Type.Missing, Type.Missing, Type.Missing);
                         }
                     }

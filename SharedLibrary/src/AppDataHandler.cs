@@ -19,7 +19,7 @@ namespace SharedLibrary
         /// Cache file kept in the DRARAVAN folder under the roaming application data folder; it holds
         /// one session, overwritten on every save.
         /// </summary>
-        static string catchFilename = "session.cfg";
+        static string cacheFilename = "session.cfg";
 
         /// <summary>
         /// Assign the appData path.
@@ -44,7 +44,7 @@ namespace SharedLibrary
         public JSONSessionAppData GetJsessionInfo()
         {
             // JSession File exists ?
-            string cachePath = Path.Combine(appDataPath, catchFilename);
+            string cachePath = Path.Combine(appDataPath, cacheFilename);
 
             if (!File.Exists(cachePath))
             {
@@ -79,7 +79,7 @@ namespace SharedLibrary
         {
             //save in file
             JSONSessionAppData appData = new JSONSessionAppData(username, name, jsession, draravanTuid);
-            string filePath = Path.Combine(appDataPath, catchFilename);
+            string filePath = Path.Combine(appDataPath, cacheFilename);
 
             try
             {
@@ -100,7 +100,7 @@ namespace SharedLibrary
         /// </summary>
         public static void DeleteSessionAndTuid(string username)
         {
-            string filePath = Path.Combine(appDataPath, catchFilename);
+            string filePath = Path.Combine(appDataPath, cacheFilename);
             // Only the username survives; the other fields are written as empty strings, not null.
             string json = JSONFunctions.SerializeJSon(new JSONSessionAppData(username, "", "", ""), false);
 

@@ -142,9 +142,9 @@ namespace SharedLibrary
                     return string.IsNullOrEmpty(book.Path) ? book.Name : book.FullName;
                 }
                 // Power point Application
-                if (document is Microsoft.Office.Interop.PowerPoint.Presentation persentation)
+                if (document is Microsoft.Office.Interop.PowerPoint.Presentation presentation)
                 {
-                    return string.IsNullOrEmpty(persentation.Path) ? persentation.Name : persentation.FullName;
+                    return string.IsNullOrEmpty(presentation.Path) ? presentation.Name : presentation.FullName;
                 }
                 // Fallback
                 return document.GetHashCode().ToString();

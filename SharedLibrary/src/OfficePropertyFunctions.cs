@@ -35,15 +35,15 @@ namespace SharedLibrary
         public static void SetDocProperty(string name, string value, DocumentProperties officeProp)
         {
             DocumentProperties prop = officeProp;
-            foreach (DocumentProperty items in prop)
+            foreach (DocumentProperty item in prop)
             {
-                if (items.Name == name)
+                if (item.Name == name)
                 {
-                    items.Value = value;
-                    if (Marshal.IsComObject(items)) Marshal.ReleaseComObject(items);
+                    item.Value = value;
+                    if (Marshal.IsComObject(item)) Marshal.ReleaseComObject(item);
                     return;
                 }
-                if (Marshal.IsComObject(items)) Marshal.ReleaseComObject(items);
+                if (Marshal.IsComObject(item)) Marshal.ReleaseComObject(item);
             }
 
             // No existing property matched, so it is added as a string property not linked to

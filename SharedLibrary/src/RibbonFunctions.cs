@@ -205,8 +205,8 @@ namespace SharedLibrary
             // which mismatches for Word and Excel.
             string fileExtension = Path.GetExtension(attachmentFilename)?.ToLowerInvariant() ?? "";
 
-            bool wordMissmatch = officeApp is Document && fileExtension != ".docx";
-            bool excelMissmatch = officeApp is Workbook && fileExtension != ".xlsx";
+            bool wordMismatch = officeApp is Document && fileExtension != ".docx";
+            bool excelMismatch = officeApp is Workbook && fileExtension != ".xlsx";
 
             // Presentations are never replaced. A .pptx only gets the revision warning, and any
             // other extension gets the error.
@@ -226,7 +226,7 @@ namespace SharedLibrary
 
             // Hosts other than Word, Excel and PowerPoint match neither check and go straight to
             // the confirmation.
-            if (wordMissmatch || excelMissmatch)
+            if (wordMismatch || excelMismatch)
             {
                 MessageBox.Show(Resources.Resource.fileMissmatchPt1 + "\n" + Resources.Resource.fileMissmatchPt2 + " " + (officeApp is Document ? ".docx" : ".xlsx") + " " + Resources.Resource.fileMissmatchPt3 + " " + fileExtension + ".", Resources.Resource.fileMissmatchTitle);
 

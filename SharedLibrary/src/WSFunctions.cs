@@ -173,16 +173,16 @@ namespace SharedLibrary
         /// </summary>
         public static DRARAVANResponse Login(string username, string password)
         {
-            JSONLogin l;
+            JSONLogin login;
             if (password != null)
             {
-               l = new JSONLogin(username, password);
-               return CallHttp("login", JSONFunctions.SerializeJSon<JSONLogin>(l, false), null, username, true);
+               login = new JSONLogin(username, password);
+               return CallHttp("login", JSONFunctions.SerializeJSon<JSONLogin>(login, false), null, username, true);
             }
             else
             {
-               l = new JSONLogin(username);
-               return CallHttp("login", JSONFunctions.SerializeJSon<JSONLogin>(l, false), DocInfo.draravanTuid, username, false);
+               login = new JSONLogin(username);
+               return CallHttp("login", JSONFunctions.SerializeJSon<JSONLogin>(login, false), DocInfo.draravanTuid, username, false);
             }
         }
 
@@ -191,8 +191,8 @@ namespace SharedLibrary
         /// </summary>
         public static DRARAVANResponse OTPLogin(string username, string otpToken)
         {
-            JSONLogin l = new JSONLogin(username, otpToken, "");
-            return CallHttp("login", JSONFunctions.SerializeJSon<JSONLogin>(l, false), null, username, true);
+            JSONLogin login = new JSONLogin(username, otpToken, "");
+            return CallHttp("login", JSONFunctions.SerializeJSon<JSONLogin>(login, false), null, username, true);
         }
 
         /// <summary>
@@ -247,10 +247,10 @@ namespace SharedLibrary
             NameValueCollection values = new NameValueCollection();
             NameValueCollection files = new NameValueCollection();
             values.Add("rev", DocInfo.attRevision);
-            StringBuilder ulBuilder = new StringBuilder();
-            ulBuilder.Append(DocInfo.DRARAVANHost);
-            ulBuilder.Append(DocInfo.updateUrl);
-            string ul = ulBuilder.ToString();
+            StringBuilder urlBuilder = new StringBuilder();
+            urlBuilder.Append(DocInfo.DRARAVANHost);
+            urlBuilder.Append(DocInfo.updateUrl);
+            string url = urlBuilder.ToString();
             files.Add("file", tempFile);
 
             // Add JSESSIONID validation before upload
@@ -270,20 +270,20 @@ namespace SharedLibrary
                     return false;
                 }
 
-                string result = WebService.sendHttpRequest(ul, values, files);
+                string result = WebService.sendHttpRequest(url, values, files);
                 if (string.IsNullOrEmpty(result))
                 {
                     return false;
                 }
 
-                DRARAVANResponse jd = JSONFunctions.DeserializeJSon<DRARAVANResponse>(result);
+                DRARAVANResponse draravanResponse = JSONFunctions.DeserializeJSon<DRARAVANResponse>(result);
 
-                if (jd.success)
+                if (draravanResponse.success)
                 {
                     // The new server revision is stored before the properties are saved, so the
                     // document carries the new revision.
                     DocInfo.SetTimeLastSaved();
-                    DocInfo.attRevision = jd.data.rev;
+                    DocInfo.attRevision = draravanResponse.data.rev;
                     RibbonFunctions.PopulateTimeDateLabel(ribbon, props, officeApp);
                     DocInfo.saveDocumentProperties(props);
                     DocInfo.draravanIsSaved = true;
@@ -315,7 +315,7 @@ namespace SharedLibrary
                 }
                 else
                 {
-                    showDraravanError(jd);
+                    showDraravanError(draravanResponse);
                 }
             }
             catch (Exception ex)

@@ -161,22 +161,22 @@ namespace SharedLibrary
             {
                 return null;
             }
-            StringBuilder ulBuilder = new StringBuilder();
-            ulBuilder.Append(DocInfo.isModifiedUrl);
-            ulBuilder.Append(DocInfo.attRevision);
-            DRARAVANResponse jd = WSFunctions.CallHttp(ulBuilder.ToString(), true);
+            StringBuilder urlBuilder = new StringBuilder();
+            urlBuilder.Append(DocInfo.isModifiedUrl);
+            urlBuilder.Append(DocInfo.attRevision);
+            DRARAVANResponse draravanResponse = WSFunctions.CallHttp(urlBuilder.ToString(), true);
             // ERR.01004 is checked first because CallHttp returns it without a dialog.
-            if (jd?.data?.errorId == "ERR.01004")
+            if (draravanResponse?.data?.errorId == "ERR.01004")
             {
-                return jd.data.errorId;
+                return draravanResponse.data.errorId;
             }
-            if(jd == null || !jd.success)
+            if(draravanResponse == null || !draravanResponse.success)
             {
                 return Resource.deletedFromDRARAVAN;
             }
-            if (!string.IsNullOrEmpty((string)jd.data.modified))
+            if (!string.IsNullOrEmpty((string)draravanResponse.data.modified))
             {
-                return jd.data.modified;
+                return draravanResponse.data.modified;
             }
             return null;
         }
