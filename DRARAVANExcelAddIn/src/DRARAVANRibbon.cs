@@ -326,7 +326,7 @@ namespace DRARAVANExcelAddIn
             if (!string.IsNullOrEmpty(CustomPropertyUtil.GetString(workbook.CustomDocumentProperties, "draravanVersion")))
             {
                 // Checks JSESSIONID validity
-                bool checkValidity = (WebService.checkJsessionValid() == null) ? false : true;
+                bool checkValidity = WebService.checkJsessionValid() != null;
                 // Because of short-circuit evaluation, the browser login is tried only when the
                 // session check returns null.
                 if (checkValidity || WSFunctions.LoginWithBrowser(workbook.CustomDocumentProperties))

@@ -64,7 +64,7 @@ namespace DallaRia
             pf.Save(docPath, false);
 
             // The upload reads the temp copy from docPath, not the file Word has open.
-            if (false == WSFunctions.UpdateDocument(this, doc.CustomDocumentProperties, docPath, doc))
+            if (!WSFunctions.UpdateDocument(this, doc.CustomDocumentProperties, docPath, doc))
             {
                 // document was not saved to DRARAVAN successfully
                 MessageBox.Show(Resource.unsuccessfulSaveMessage);
@@ -81,19 +81,19 @@ namespace DallaRia
             var doc = Globals.ThisAddIn.Application.ActiveDocument;
 
             // Documents not linked to DRARAVAN never get a login attempt.
-            if (DocInfo.isDRARAVANDoc == false)
+            if (!DocInfo.isDRARAVANDoc)
             {
                 MessageBox.Show(Resource.notDRARAVANLoginMessage);
                 return;
             }
 
             // if document has a DRARAVAN version - check login state
-            if (string.IsNullOrEmpty(CustomPropertyUtil.GetString(doc.CustomDocumentProperties, "draravanVersion")) == false)
+            if (!string.IsNullOrEmpty(CustomPropertyUtil.GetString(doc.CustomDocumentProperties, "draravanVersion")))
             {
                 // check if user is logged as external user or loggedin in web browser
                 bool loggedIn = WebService.checkJsessionValid() != null;
                 // Browser login is tried only when the existing session check fails.
-                if (loggedIn == true || WSFunctions.LoginWithBrowser(doc.CustomDocumentProperties) == true)
+                if (loggedIn || WSFunctions.LoginWithBrowser(doc.CustomDocumentProperties))
                 {
                     RibbonFunctions.ShowHideLoginOutButtons(true, this);
                     RibbonFunctions.PopulateUserNameLabel(true, this);

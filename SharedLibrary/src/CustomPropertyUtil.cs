@@ -32,7 +32,7 @@ namespace SharedLibrary
                     props.Add(propName, false, MsoDocProperties.msoPropertyTypeBoolean, value, Type.Missing);
                 }
             }
-            catch (Exception ex) { LogError($"EnsureProperty", ex); }
+            catch (Exception ex) { LogError("EnsureProperty", ex); }
         }
         /// <summary>
         /// Set a boolean
@@ -48,7 +48,7 @@ namespace SharedLibrary
                 // has to run first.
                 props[propName].Value = value;
             }
-            catch (Exception ex) { LogError($"Set", ex); }
+            catch (Exception ex) { LogError("Set", ex); }
         }
         /// <summary>
         /// Get a boolean value
@@ -81,7 +81,7 @@ namespace SharedLibrary
                     props.Add(propName, false, MsoDocProperties.msoPropertyTypeString, value, Type.Missing);
                 }
             }
-            catch (Exception ex) { LogError($"EnsureProperty", ex); }
+            catch (Exception ex) { LogError("EnsureProperty", ex); }
         }
         /// <summary>
         /// Set a string
@@ -95,7 +95,7 @@ namespace SharedLibrary
             {
                 props[propName].Value = value;
             }
-            catch (Exception ex) { LogError($"Set", ex); }
+            catch (Exception ex) { LogError("Set", ex); }
         }
         /// <summary>
         /// Get a string value

@@ -96,52 +96,42 @@ namespace SharedLibrary
             if (docProperties.TryGetValue("draravanUpdateUrl", out value))
             {
                 updateUrl = value;
-                value = null;
             }
             if (docProperties.TryGetValue("draravanIsModifiedUrl", out value))
             {
                 isModifiedUrl = value;
-                value = null;
             }
             if (docProperties.TryGetValue("draravanAttRev", out value))
             {
                 attRevision = value;
-                value = null;
             }
             if (docProperties.TryGetValue("draravanAttPurpose", out value))
             {
                 attPurpose = value;
-                value = null;
             }
             if (docProperties.TryGetValue("draravanUrl", out value))
             {
                 DRARAVANHost = value;
-                value = null;
             }
             if (docProperties.TryGetValue("draravanAttModifiedDate", out value))
             {
                 modifiedDate = value;
-                value = null;
             }
             if (docProperties.TryGetValue("draravanAttModifiedTime", out value))
             {
                 modifiedTime = value;
-                value = null;
             }
             if (docProperties.TryGetValue("draravanDocId", out value))
             {
                 DocID = value;
-                value = null;
             }
             if (docProperties.TryGetValue("draravanDocName", out value))
             {
                 draravanDocName = value;
-                value = null;
             }
             if (docProperties.TryGetValue("draravanDocUrl", out value))
             {
                 draravanDocUrl = value;
-                value = null;
             }
 
             // DocID and the modified date and time are not required. This line only ever sets

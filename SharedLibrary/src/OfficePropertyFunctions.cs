@@ -34,8 +34,7 @@ namespace SharedLibrary
 
         public static void SetDocProperty(string name, string value, DocumentProperties officeProp)
         {
-            DocumentProperties prop = officeProp;
-            foreach (DocumentProperty item in prop)
+            foreach (DocumentProperty item in officeProp)
             {
                 if (item.Name == name)
                 {
@@ -48,7 +47,7 @@ namespace SharedLibrary
 
             // No existing property matched, so it is added as a string property not linked to
             // document content.
-            prop.Add(name, false, MsoDocProperties.msoPropertyTypeString, value);
+            officeProp.Add(name, false, MsoDocProperties.msoPropertyTypeString, value);
         }
 
     }

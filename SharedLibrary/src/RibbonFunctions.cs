@@ -103,7 +103,7 @@ namespace SharedLibrary
             string modifiedResponse = WebService.CheckIsModified();
             bool attIsCurrent = CustomPropertyUtil.GetBoolean(props, "draravanCurVer");
 
-            if (modifiedResponse == null && attIsCurrent == true)
+            if (modifiedResponse == null && attIsCurrent)
             {
                 ribbon.SaveButton.Enabled = true;
                 ribbon.labelLastSaved.Label = Resources.Resource.lastSavedtoDRARAVAN;

@@ -90,7 +90,7 @@ namespace SharedLibrary
                         {
                             // If several DRARAVAN-TUID cookies are set, the last non-empty one wins.
                             // The value is null when none was returned.
-                            var tuidCookie = handler.CookieContainer.GetCookies(new Uri(url)).Cast<System.Net.Cookie>().Where(c => c.Name == "DRARAVAN-TUID" && !string.IsNullOrEmpty(c.Value)).ToList().LastOrDefault()?.Value;
+                            var tuidCookie = handler.CookieContainer.GetCookies(new Uri(url)).Cast<System.Net.Cookie>().Where(c => c.Name == "DRARAVAN-TUID" && !string.IsNullOrEmpty(c.Value)).LastOrDefault()?.Value;
                             string jSessionId = handler.CookieContainer.GetCookies(new Uri(url))["JSESSIONID"]?.Value;
 
                             // These values replace the previous session even when the server sent
@@ -138,7 +138,7 @@ namespace SharedLibrary
                 catch (Exception ex)
                 {
                     System.Threading.Thread.Sleep(200);
-                    MessageBox.Show($"Login failed: " + ex.Message);
+                    MessageBox.Show("Login failed: " + ex.Message);
                     // The exception still reaches the caller after the dialog.
                     throw ex;
                 }
@@ -162,8 +162,7 @@ namespace SharedLibrary
         /// </summary>
         public static DRARAVANResponse BrowserLogin(string tuid, bool showErr)
         {
-            string json = null;
-            json = "{\"waitForTUID\": true}";
+            string json = "{\"waitForTUID\": true}";
             return CallHttp("login", json, tuid, null, showErr);
         }
 
@@ -557,12 +556,7 @@ namespace SharedLibrary
                 return wait.RunWithWait<bool>(() =>
                 {
                     // showErr is false, so any failure ends the wait with false and no dialog.
-                    var draravanResponse = BrowserLogin(DocInfo.draravanTuid, false);
-                    if (draravanResponse != null)
-                    {
-                        return true;
-                    }
-                    return false;
+                    return BrowserLogin(DocInfo.draravanTuid, false) != null;
                 });
             }
         }

@@ -137,7 +137,7 @@ namespace SharedLibrary
             {
                 // The response is ignored. The finally block clears local state even if the call
                 // throws.
-                DRARAVANResponse draravanResponse = WSFunctions.CallHttp("logout", false);
+                WSFunctions.CallHttp("logout", false);
                 RibbonFunctions.PopulateUserNameLabel(false, ribbon);
                 RibbonFunctions.ShowHideLoginOutButtons(false, ribbon);
             }
