@@ -19,7 +19,7 @@ namespace SharedLibrary
         /// Create a new boolean prop
         /// </summary>
         /// <param name="props">props</param>
-        /// <param name="propname">name</param>
+        /// <param name="propName">name</param>
         /// <param name="value">value</param>
         public static void CreateBoolean(DocumentProperties props, string propName, bool value)
         {
@@ -38,7 +38,7 @@ namespace SharedLibrary
         /// Set a boolean
         /// </summary>
         /// <param name="props">props</param>
-        /// <param name="propname">name</param>
+        /// <param name="propName">name</param>
         /// <param name="value">value</param>
         public static void SetBoolean(DocumentProperties props, string propName, bool value)
         {
@@ -54,7 +54,7 @@ namespace SharedLibrary
         /// Get a boolean value
         /// </summary>
         /// <param name="props">props</param>
-        /// <param name="propname">name</param>
+        /// <param name="propName">name</param>
         /// <returns>Value</returns>
         public static bool GetBoolean(DocumentProperties props, string propName)
         {
@@ -70,7 +70,7 @@ namespace SharedLibrary
         /// Create a new string value
         /// </summary>
         /// <param name="props">props</param>
-        /// <param name="propname">name</param>
+        /// <param name="propName">name</param>
         /// <param name="value">value</param>
         public static void CreateString(DocumentProperties props, string propName, string value)
         {
@@ -87,7 +87,7 @@ namespace SharedLibrary
         /// Set a string
         /// </summary>
         /// <param name="props">props</param>
-        /// <param name="propname">name</param>
+        /// <param name="propName">name</param>
         /// <param name="value">value</param>
         public static void SetString(DocumentProperties props, string propName, string value)
         {
@@ -101,7 +101,7 @@ namespace SharedLibrary
         /// Get a string value
         /// </summary>
         /// <param name="props">props</param>
-        /// <param name="propname">name</param>
+        /// <param name="propName">name</param>
         /// <returns>Value</returns>
         public static string GetString(DocumentProperties props, string propName)
         {

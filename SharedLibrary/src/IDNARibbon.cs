@@ -19,7 +19,7 @@ namespace SharedLibrary
     }
 
     /// <summary>
-    /// Interface for DRARAVAN Word Ribbon
+    /// Interface for the DRARAVAN ribbon of each Office host
     /// </summary>
     public interface IDNARibbon
     {

@@ -45,13 +45,13 @@ namespace SharedLibrary
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 client.DefaultRequestHeaders.UserAgent.ParseAdd("DRARAVAN Office Add-in");
 
-                // ✅ Attach DRARAVAN-TUID for TUID-based login
+                // Attach DRARAVAN-TUID for TUID-based login
                 if (!string.IsNullOrEmpty(tuid))
                 {
                     // A TUID takes precedence, and the stored JSESSIONID is then not sent.
                     handler.CookieContainer.Add(new Uri(url), new System.Net.Cookie("DRARAVAN-TUID", tuid));
                 }
-                // ✅ Attach JSESSIONID for session-based login
+                // Attach JSESSIONID for session-based login
                 else if (string.IsNullOrEmpty(username) && !string.IsNullOrEmpty(DocInfo.jsessionId))
                 {
                     // The session cookie is sent only when no username is given, so password and
@@ -85,7 +85,7 @@ namespace SharedLibrary
 
                     if (response.IsSuccessStatusCode)
                     {
-                        // ✅ If login succeeded, store DRARAVAN-TUID if returned
+                        // If login succeeded, store DRARAVAN-TUID if returned
                         if (serviceUrl.Equals("login"))
                         {
                             // If several DRARAVAN-TUID cookies are set, the last non-empty one wins.
@@ -252,7 +252,7 @@ namespace SharedLibrary
             string url = urlBuilder.ToString();
             files.Add("file", tempFile);
 
-            // Add JSESSIONID validation before upload
+            // Validate the JSESSIONID before the upload
             if (!ValidateJsession(ribbon, props, officeApp))
             {
                 return false;
@@ -341,7 +341,7 @@ namespace SharedLibrary
         /// </summary>
         public static bool DownloadAndReplaceDocument(IDNARibbon ribbon, DocumentProperties props, object officeApp, string downloadUrl, string fileName)
         {
-            // Add JSESSIONID validation before download
+            // Validate the JSESSIONID before the download
             if (!ValidateJsession(ribbon, props, officeApp))
             {
                 return false;
